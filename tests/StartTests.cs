@@ -1,0 +1,33 @@
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+
+namespace JalraVan
+{
+	public class StartTests
+	{
+		[Fact]
+		public void FirstStartMakesATableOfTenThatLoadsBack()
+		{
+			Game.NewFolder();
+			// Program.Main spins until its form closes, so a timer closes it from inside the loop.
+			Timer closer = new Timer();
+			closer.Interval = 200;
+			closer.Tick += delegate { closer.Stop(); Application.OpenForms[0].Close(); };
+			closer.Start();
+			typeof(Program).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+
+			string[] lines = File.ReadAllLines("scores.txt");
+			Assert.Equal(40, lines.Length);
+
+			JalraVan form = new JalraVan();
+			form.InitializeData();
+			ListView.ListViewItemCollection rows = Game.Get<ListView>(form, "m_scoreList").Items;
+			Assert.Equal(10, rows.Count);
+			for (int i = 0; i < rows.Count; i++)
+				Assert.Equal("Nobody", rows[i].SubItems[1].Text);
+			form.Dispose();
+		}
+	}
+}
