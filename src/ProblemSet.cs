@@ -101,10 +101,10 @@ namespace JalraVan
 				Problem newProblem = new Problem();
 				do
 				{
-					// Random.Next excludes its upper bound, so terms range from MinTerm to MaxTerm
-					// - 1.
-					newProblem.Term1 = m_random.Next(m_params.MinTerm, m_params.MaxTerm);
-					newProblem.Term2 = m_random.Next(m_params.MinTerm, m_params.MaxTerm);
+					// Random.Next excludes its upper bound, so MaxTerm + 1 lets terms range from
+					// MinTerm to MaxTerm.
+					newProblem.Term1 = m_random.Next(m_params.MinTerm, m_params.MaxTerm + 1);
+					newProblem.Term2 = m_random.Next(m_params.MinTerm, m_params.MaxTerm + 1);
 				}
 				while(!ValidateProblem(newProblem));
 				m_problemList.Add(newProblem);

@@ -39,9 +39,9 @@ namespace JalraVan {
         static void Main() {
             JalraVan mainForm = new JalraVan();
             mainForm.InitializeGraphics();
-            mainForm.InitializeData();
-
+            // Shown before the scores load: the list sorts only once it has a window.
             mainForm.Show();
+            mainForm.InitializeData();
 
             int TicksCurrentTime = Environment.TickCount;
             int TicksTimer = 0;
