@@ -10,7 +10,7 @@ namespace JalraVan
 		[Fact]
 		public void FirstStartMakesATableOfTenThatLoadsBack()
 		{
-			Game.NewFolder();
+			Game.FirstStart();
 			// Program.Main spins until its form closes, so a timer closes it from inside the loop.
 			Timer closer = new Timer();
 			closer.Interval = 200;
