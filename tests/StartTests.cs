@@ -11,11 +11,8 @@ namespace JalraVan
 		public void FirstStartMakesATableOfTenThatLoadsBack()
 		{
 			Game.FirstStart();
-			// Program.Main spins until its form closes, so a timer closes it from inside the loop.
-			Timer closer = new Timer();
-			closer.Interval = 200;
-			closer.Tick += delegate { closer.Stop(); Application.OpenForms[0].Close(); };
-			closer.Start();
+			// Program.Main spins until its form closes, so it is closed from inside the loop.
+			Game.WhenShown<JalraVan>(started => started.Close());
 			typeof(Program).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
 
 			// Saved in score order, ranked 1 to 10.
