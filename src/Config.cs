@@ -44,6 +44,7 @@ namespace JalraVan
 			key.SetValue("MaxTerms", m_maxTerms.Value);
 			key.SetValue("TimeLimit", m_timeLimit.Value);
 			key.SetValue("AllowExit", m_allowProblemSetExit.Checked);
+			key.Close();
 		}
 		public void LoadDefaults()
 		{
@@ -67,18 +68,19 @@ namespace JalraVan
 			{
 				// Values are read back through ToString and Parse because SetValue stored decimals
 				// and bools as strings.
-				m_numProblems.Value = int.Parse(key.GetValue("NumProblems").ToString());
-				m_maxAnswers.Value = int.Parse(key.GetValue("MaxAnswers").ToString());
-				m_minAnswers.Value = int.Parse(key.GetValue("MinAnswers").ToString());
+				m_numProblems.Value = decimal.Parse(key.GetValue("NumProblems").ToString());
+				m_maxAnswers.Value = decimal.Parse(key.GetValue("MaxAnswers").ToString());
+				m_minAnswers.Value = decimal.Parse(key.GetValue("MinAnswers").ToString());
 				m_problemTypes.SetItemChecked(0, bool.Parse(key.GetValue("Addition").ToString()));
 				m_problemTypes.SetItemChecked(1, bool.Parse(key.GetValue("Subtraction").ToString()));
 				m_problemTypes.SetItemChecked(2, bool.Parse(key.GetValue("Multiplication").ToString()));
 				m_problemTypes.SetItemChecked(3, bool.Parse(key.GetValue("Division").ToString()));
-				m_minTerms.Value = int.Parse(key.GetValue("MinTerms").ToString());
-				m_maxTerms.Value = int.Parse(key.GetValue("MaxTerms").ToString());
+				m_minTerms.Value = decimal.Parse(key.GetValue("MinTerms").ToString());
+				m_maxTerms.Value = decimal.Parse(key.GetValue("MaxTerms").ToString());
 				m_timeLimit.Value = decimal.Parse(key.GetValue("TimeLimit").ToString());
 				m_allowProblemSetExit.Checked = bool.Parse(key.GetValue("AllowExit").ToString());
 			}
+			key.Close();
 			
 		}
 

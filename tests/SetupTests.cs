@@ -20,6 +20,8 @@ namespace JalraVan
 				Game.WhenShown<Config>(config =>
 				{
 					Game.Get<NumericUpDown>(config, "m_timeLimit").Value = 2.5m;
+					// The player types a fraction into a whole-number box.
+					Game.Get<NumericUpDown>(config, "m_numProblems").Value = 12.5m;
 					CheckedListBox types = Game.Get<CheckedListBox>(config, "m_problemTypes");
 					types.SetItemChecked(0, false);
 					types.SetItemChecked(3, true);
@@ -32,6 +34,10 @@ namespace JalraVan
 				Assert.Equal(ProblemTypeFlags.SubtractionFlag | ProblemTypeFlags.DivisionFlag, parms.TypeFlags);
 				Assert.Equal("2.5", Application.CommonAppDataRegistry.GetValue("TimeLimit"));
 				Assert.Equal("True", Application.CommonAppDataRegistry.GetValue("Division"));
+
+				// The next start loads the saved values.
+				using (JalraVan next = new JalraVan())
+					Assert.Equal(12, Game.Get<ProblemSetParameters>(next, "m_params").NumProblems);
 			}
 		}
 
