@@ -469,7 +469,7 @@ namespace JalraVan
                 new Vector3( 0, 1, 0 ));    //<up vector
             m_device.Transform.Projection = Matrix.PerspectiveFovLH( 
                 (float)Math.PI / 3,             //<field of view
-                cGameSize.Width/cGameSize.Height,  //<aspect ratio
+                (float)cGameSize.Width/cGameSize.Height,  //<aspect ratio
                 1.0f,                          //<near clipping plane
                 100.0f );                      //<far clipping plane
         }

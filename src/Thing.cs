@@ -148,9 +148,9 @@ namespace JalraVan {
         
         public void Render() {
             m_device.Material = m_material;
-            // Matrix multiplication is not commutative; this object's transform is applied before
-            // the mesh's own matrix.
-            m_device.Transform.World = m_matrix * m_mesh.Matrix;
+            // Matrix multiplication is not commutative; the mesh's own matrix centres it before this
+            // object's spin and position are applied.
+            m_device.Transform.World = m_mesh.Matrix * m_matrix;
             m_mesh.Draw();
         }
 

@@ -1,6 +1,7 @@
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
+using Microsoft.DirectX.Direct3D;
 using Xunit;
 
 namespace JalraVan
@@ -24,6 +25,9 @@ namespace JalraVan
 			{
 				Assert.Equal(JalraVan.GameState.DisplayingProblem, form.GetGameState());
 				Game.Until(form, JalraVan.GameState.AwaitingAnswer);
+				form.Render();
+				Transforms transforms = Game.Get<Device>(form, "m_device").Transform;
+				Assert.Equal(640f / 480f, transforms.Projection.M22 / transforms.Projection.M11, 3);
 				Problem first = Game.Current(form);
 				Game.Answer(form, first.Answer.ToString());
 				Assert.Equal(JalraVan.GameState.AnswerCorrect, form.GetGameState());
