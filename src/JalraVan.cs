@@ -505,7 +505,7 @@ namespace JalraVan
                 // fraction so the bar shrinks toward its left side. At a full bonus it sits at
                 // -3.4 with scale 1; at half it sits at -3.9 with scale 0.5. A zero m_maxBonus
                 // would divide by zero here.
-                m_device.Transform.World = Matrix.Scaling( (float)m_bonus / (float)m_maxBonus, 1.0f, 1.0f ) * Matrix.Translation( -6.0f + 1.6f + (float)m_bonus/(float)m_maxBonus, 6.4f, 3.0f );
+                m_device.Transform.World = Matrix.Scaling( (float)m_bonus / m_maxBonus, 1.0f, 1.0f ) * Matrix.Translation( -6.0f + 1.6f + (float)m_bonus/m_maxBonus, 6.4f, 3.0f );
 				m_bonusHudBar.DrawSubset(0);
             }            
         }
@@ -614,7 +614,7 @@ namespace JalraVan
 							int oldScore = 99999999;
 							for( int i = 0; i < m_scoreList.Items.Count; i++ )
 							{
-								ListViewItem item = (ListViewItem)m_scoreList.Items[i];
+								ListViewItem item = m_scoreList.Items[i];
 								int itemScore = int.Parse( item.SubItems[2].Text );
 								if( itemScore < oldScore )
 								{
@@ -643,7 +643,7 @@ namespace JalraVan
         {
             // Things do not move on the main menu. UpdateGameState still runs, but its MainMenu
             // case does nothing.
-            if( (int)m_gameState != (int)GameState.MainMenu )
+            if( m_gameState != GameState.MainMenu )
             {
                 UpdateThings();
             }
@@ -724,7 +724,7 @@ namespace JalraVan
             Vector3 startPos = new Vector3( 0.0f, 0.0f, -10.0f );
             for( int i = 0; i < theString.Length; i++ )
             {
-                int ch = (int)theString[i];
+                int ch = theString[i];
                 TextMesh letter = m_letters[ch];
                 if( letter == null )
                 {
@@ -883,7 +883,7 @@ namespace JalraVan
 
             GenerateThings( cAnswerPos, m_curProblem.Answer.ToString(), Color.Green );
 			m_timer = 3.0f;
-            GenerateStringThings( cAnswerWrongPos, m_answerInputBox.Text.ToString() + " is", Color.Red );
+            GenerateStringThings( cAnswerWrongPos, m_answerInputBox.Text + " is", Color.Red );
             GenerateWordThings( cWrongPos, "WRONG", Color.Red );
         }
 
@@ -1019,7 +1019,7 @@ namespace JalraVan
             if( e.KeyCode == Keys.Return )
             {
                 // The answer is compared as text, so "07" does not match 7.
-                if( (m_curProblem.Answer.ToString() == m_answerInputBox.Text.ToString()) )
+                if( (m_curProblem.Answer.ToString() == m_answerInputBox.Text) )
 					CorrectAnswer();
 				else
 					WrongAnswer();

@@ -74,7 +74,7 @@ namespace JalraVan
 						return false;
 					// Rejects division with a remainder, for example 7/2: the integer result 3
 					// differs from 3.5.
-					if(problem.Term1/problem.Term2 != ((float)problem.Term1/(float)problem.Term2))
+					if(problem.Term1/problem.Term2 != ((float)problem.Term1/problem.Term2))
 						return false;
 					if(problem.Term1/problem.Term2 > m_params.MaxAnswer)
 						return false;
@@ -135,7 +135,7 @@ namespace JalraVan
 				m_score += prob.Bonus;
 			}
 			
-			result = (float)numCorrect / (float)m_problemList.Count;
+			result = (float)numCorrect / m_problemList.Count;
 			result *= 100;
 			return result;
 		}

@@ -13,7 +13,7 @@ namespace JalraVan
 		private Vector3 m_max;
 		public TextMesh( Device device, System.Drawing.Font font, string str, float deviation, float extrusion )
 		{
-			m_mesh = Mesh.TextFromFont( device, (System.Drawing.Font)font, str, deviation, extrusion );
+			m_mesh = Mesh.TextFromFont( device, font, str, deviation, extrusion );
 
 			using(VertexBuffer vb = m_mesh.VertexBuffer)
 			{
@@ -36,7 +36,7 @@ namespace JalraVan
 		{
 			get
 			{
-				return (float)Math.Abs( m_max.X - m_min.X );
+				return Math.Abs( m_max.X - m_min.X );
 			}
 		}
 		public Matrix Matrix

@@ -99,7 +99,7 @@ namespace JalraVan {
         }
 
         public Vector3 GetPos() {
-            return new Vector3((float)m_matrix.M41, (float)m_matrix.M42, (float)m_matrix.M43);
+            return new Vector3(m_matrix.M41, m_matrix.M42, m_matrix.M43);
         }
         
         public void SetStartPos(Vector3 pos) {
