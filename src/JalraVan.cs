@@ -1028,11 +1028,11 @@ namespace JalraVan
 
         private void m_answerInputBox_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
         {
-            // Only Backspace and the top-row digit keys 0-9 (key codes 48..57) get through; every
-            // other key, numpad digits included, is suppressed.
+            // Only Backspace and the top-row digit keys D0..D9 get through; every other key,
+            // numpad digits included, is suppressed.
             if( (e.KeyCode != Keys.Back) )
             {
-                if( (((int)e.KeyCode) < 48) || (((int)e.KeyCode) > 57) )
+                if( (e.KeyCode < Keys.D0) || (e.KeyCode > Keys.D9) )
                 {
                     e.SuppressKeyPress = true;
                 }
