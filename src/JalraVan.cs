@@ -88,10 +88,10 @@ namespace JalraVan
             ProblemSetParameters p = new ProblemSetParameters();
             p.SetDefaults();
             // The local p is never used; the parameters come from the configuration defaults.
-            Config configRepository = new Config();
-            configRepository.LoadDefaults();
-            configRepository.CopyToParams();
-            m_params = configRepository.Params;            
+            Config config = new Config();
+            config.LoadDefaults();
+            config.CopyToParams();
+            m_params = config.Params;            
         }
 
         // class for sorting the high score list
@@ -324,8 +324,8 @@ namespace JalraVan
 				presentParams
 			);
 			
-            float c = 0.0f;
-            float w = 0.0f;
+            float deviation = 0.0f;
+            float extrusion = 0.0f;
             System.Drawing.Font font = new System.Drawing.Font(FontFamily.GenericSansSerif,9, FontStyle.Bold);
             System.Drawing.Font symbolFont = new System.Drawing.Font("Symbol",9, FontStyle.Bold);
             m_maxLetterWidth = 0.0f;
@@ -336,18 +336,18 @@ namespace JalraVan
             for( int ch = 33; ch < 128; ch++ )
             {
                 char character = (char)ch;
-                m_letters[ch] = new TextMesh( m_device, font, character.ToString(), c, w );
+                m_letters[ch] = new TextMesh( m_device, font, character.ToString(), deviation, extrusion );
                 if( m_letters[ch].Width > m_maxLetterWidth )
                     m_maxLetterWidth = m_letters[ch].Width;
             }
 
-			m_plus       = new TextMesh( m_device, font,       "+", c, w );
-			m_minus      = new TextMesh( m_device, font,       "-", c, w );
+			m_plus       = new TextMesh( m_device, font,       "+", deviation, extrusion );
+			m_minus      = new TextMesh( m_device, font,       "-", deviation, extrusion );
             // These characters are drawn with the Symbol font to get the times and divide signs.
-            m_times      = new TextMesh( m_device, symbolFont, "´", c, w );
-            m_dividedBy  = new TextMesh( m_device, symbolFont, "¸", c, w );
+            m_times      = new TextMesh( m_device, symbolFont, "´", deviation, extrusion );
+            m_dividedBy  = new TextMesh( m_device, symbolFont, "¸", deviation, extrusion );
 
-			m_bonusHud	    = new TextMesh( m_device, font, "Bonus", c, w );
+			m_bonusHud	    = new TextMesh( m_device, font, "Bonus", deviation, extrusion );
 
             // The bar box is 2 wide, so the full bar spans 1.6 either side of its X offset once
             // scaled.
@@ -608,7 +608,7 @@ namespace JalraVan
 						// NextProblemSet clears it again.
 						if( !m_nameEntered )
 						{
-							ListViewItem odlItem = null;
+							ListViewItem oldItem = null;
 							// Finds the lowest score in the table. A new score replaces that entry
 							// only if it is strictly greater, so a tie does not get in.
 							int oldScore = 99999999;
@@ -619,15 +619,15 @@ namespace JalraVan
 								if( itemScore < oldScore )
 								{
 									oldScore = itemScore;
-									odlItem = item;
+									oldItem = item;
 								}
 							}
 							// An empty table sets m_nameEntered so this search is not repeated on
 							// every update.
-							if( odlItem != null )
+							if( oldItem != null )
 							{
 								if( oldScore < m_problemSet.Score )
-									EnterName( odlItem );
+									EnterName( oldItem );
 							}
 							else
 							{
@@ -954,11 +954,11 @@ namespace JalraVan
 
         private void m_setupButton_Click( object sender, System.EventArgs e )
         {
-            Config configRepository = new Config();
-            DialogResult result = configRepository.ShowDialog();
+            Config config = new Config();
+            DialogResult result = config.ShowDialog();
             if( result == DialogResult.OK )
             {
-                m_params = configRepository.Params;
+                m_params = config.Params;
             }
         }
 

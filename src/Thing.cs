@@ -35,30 +35,30 @@ namespace JalraVan {
             // Picks one of five spin amounts: none, a half turn either way, or a random amount up
             // to two full turns either way.
             int rand = Program.Random.Next(5);
-            float temp = 0.0f;
+            float rotateFactor = 0.0f;
 
             switch (rand) {
                 case 0:
-                    temp = 0;
+                    rotateFactor = 0;
                 break;
                 
                 case 1:
-                    temp = (float)Math.PI;
+                    rotateFactor = (float)Math.PI;
                 break;
 
                 case 2:
-                    temp = (float)-Math.PI;
+                    rotateFactor = (float)-Math.PI;
                 break;
 
                 case 3:
-                    temp = (float)Math.PI * (float)Program.Random.NextDouble() * 4;
+                    rotateFactor = (float)Math.PI * (float)Program.Random.NextDouble() * 4;
                 break;
 
                 case 4:
-                    temp = (float)-Math.PI * (float)Program.Random.NextDouble() * 4;
+                    rotateFactor = (float)-Math.PI * (float)Program.Random.NextDouble() * 4;
                 break;
             }
-            m_rotateFactor = temp;
+            m_rotateFactor = rotateFactor;
         }
 
         /// <summary>
