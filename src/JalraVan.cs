@@ -85,9 +85,6 @@ namespace JalraVan
             m_doneButton.Hide();
             this.Size = cMenuSize;
             
-            ProblemSetParameters p = new ProblemSetParameters();
-            p.SetDefaults();
-            // The local p is never used; the parameters come from the configuration defaults.
             Config config = new Config();
             config.LoadDefaults();
             config.CopyToParams();
